@@ -12,7 +12,6 @@ using System.Threading.Tasks;
 using Obrabex.Manager;
 using Specialist_medical.Models;
 using Microsoft.Extensions.Options;
-using Specialist_medical.Helper;
 using Microsoft.AspNetCore.Authorization;
 using Rennovik.Models;
 using Rennovik.ViewModel;
