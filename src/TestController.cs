@@ -74,7 +74,7 @@ namespace Rennovik.Controllers
             }
             catch
             {
-                return View();
+                return Problem();
             }
         }
         [NonAction]
@@ -113,10 +113,10 @@ namespace Rennovik.Controllers
 
             var uri = GetUri(Request).ToString() +"/" + id;
 
-            QRCodeGenerator qrGenerator = new QRCodeGenerator();
-            QRCodeData qrCodeData = qrGenerator.CreateQrCode(uri, QRCodeGenerator.ECCLevel.Q);
-            QRCode qrCode = new QRCode(qrCodeData);
-            Bitmap qrCodeImage = qrCode.GetGraphic(20);
+            using QRCodeGenerator qrGenerator = new QRCodeGenerator();
+            using QRCodeData qrCodeData = qrGenerator.CreateQrCode(uri, QRCodeGenerator.ECCLevel.Q);
+            using QRCode qrCode = new QRCode(qrCodeData);
+            using Bitmap qrCodeImage = qrCode.GetGraphic(20);
            
            
             patient.QR = BitmapToBytesCode(qrCodeImage);
@@ -136,10 +136,10 @@ namespace Rennovik.Controllers
                 return NotFound();
             }
             var uri = GetUri(Request).ToString() + "/" + id;
-            QRCodeGenerator qrGenerator = new QRCodeGenerator();
-            QRCodeData qrCodeData = qrGenerator.CreateQrCode(uri, QRCodeGenerator.ECCLevel.Q);
-            QRCode qrCode = new QRCode(qrCodeData);
-            Bitmap qrCodeImage = qrCode.GetGraphic(20);
+            using QRCodeGenerator qrGenerator = new QRCodeGenerator();
+            using QRCodeData qrCodeData = qrGenerator.CreateQrCode(uri, QRCodeGenerator.ECCLevel.Q);
+            using QRCode qrCode = new QRCode(qrCodeData);
+            using Bitmap qrCodeImage = qrCode.GetGraphic(20);
 
             patient.QR = BitmapToBytesCode(qrCodeImage);
 
