@@ -58,17 +58,16 @@ namespace Rennovik.Controllers
         [Authorize]
         [HttpPost]
         [ValidateAntiForgeryToken]
-        public async Task<ActionResult> Create(Patient collection)
+        public async Task<ActionResult> Create(Patient patient)
         {
             try
             {
                 if (ModelState.IsValid)
                 {
 
-                await PatientManager.AddPatient(collection);
-                    var t = await PatientManager.GetAllPatient();
-                    var key = t.First().Key;
-                    return Json(key);
+                await PatientManager.AddPatient(patient);
+                    var patients = await PatientManager.GetAllPatient();
+                    return Json(patients.First().Key);
                 }
                return Json(0);
             }
